@@ -1,0 +1,5 @@
+namespace Celeste.Mod.FenveTo;
+
+public class FenveToModuleSettings : EverestModuleSettings {
+   
+}

@@ -1,0 +1,4 @@
+namespace Celeste.Mod.CalriTra;
+
+public class CalriTraModuleSettings : EverestModuleSettings {
+}
