@@ -66,6 +66,11 @@ public class VelvovanRoomController : Entity
 			}
 		}
 
+		string debug = conditionsMet[0].ToString();
+		for (int i = 1; i < conditionsMet.Length; ++i) {
+			debug += ", " + conditionsMet[i].ToString();
+		}
+		Logger.Log(LogLevel.Info, "valderen", debug);
 		if (conditionsMet.All(x => x == true)) {
 			hasBeaten = true;
 			(Scene as Level).Session.SetFlag("valderen_solved", true);
