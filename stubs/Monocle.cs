@@ -71,7 +71,6 @@ public class Tracker {
 public class Entity {
     public Vector2 Position;
     public int Depth { get; set; }
-    public int Tag { get; set; }
     public bool Collidable { get; set; } = true;
     public Scene Scene { get; private set; }
     private readonly List<Component> components = new();
@@ -82,7 +81,8 @@ public class Entity {
 
     public Entity() : this(Vector2.Zero) { }
 
-    public void AddTag(int tag) => Tag |= tag;
+    // The stand-in draws every entity on one layer.
+    public void AddTag(int tag) { }
 
     public T SceneAs<T>() where T : Scene => Scene as T;
 
@@ -155,13 +155,14 @@ public class Coroutine : Component {
 public class Tween : Component {
     public enum TweenMode { Oneshot }
 
-    public float Duration, Percent, Eased;
+    public float Percent, Eased;
+    private readonly float duration;
     private readonly Ease.Easer easer;
     private readonly Action<Tween> onUpdate;
     private float time;
 
     private Tween(float duration, Ease.Easer easer, Action<Tween> onUpdate) : base(true, false) {
-        Duration = duration;
+        this.duration = duration;
         this.easer = easer;
         this.onUpdate = onUpdate;
     }
@@ -174,7 +175,7 @@ public class Tween : Component {
 
     public override void Update() {
         time += Engine.DeltaTime;
-        Percent = Math.Min(time / Duration, 1f);
+        Percent = Math.Min(time / duration, 1f);
         Eased = easer(Percent);
         onUpdate(this);
         if (Percent >= 1f)
