@@ -1,6 +1,7 @@
 using System.Linq;
 using Celeste;
 using Celeste.Mod.FenveTo;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 public class MicroGameTests {
@@ -26,6 +27,18 @@ public class MicroGameTests {
             }
         }
         Assert.Equal(1, wins);
+    }
+
+    [Fact]
+    public void AStickHeldSlightlyTiltedMovesTheCursorOnce() {
+        Host.Play("FenveTo/MicroGame@160,92", "wait:2.5");
+        foreach (float x in new[] { 0.3f, 0.31f, 0.32f, 0f })
+            Host.Frame(new Vector2(x, 0f), null);
+        Host.Step("left");
+        Host.Step("dash");
+        Host.Step("wait:3.5");
+        // Back on the middle picture, the right one in this level (as in the README).
+        Assert.True(Host.Level.Session.GetFlag("sunsetquasar"));
     }
 
     [Fact]

@@ -411,7 +411,7 @@ public class MicroGame : Entity
         cursorTarget = Calc.Approach(cursorTarget, target, Calc.Max(8, Vector2.Distance(cursorTarget, target)) * Engine.DeltaTime * 8);
         if (canChangeChoice)
         {
-            if (Input.Aim.Value.X != 0 && Input.Aim.Value != Input.Aim.previousValue)
+            if (Input.Aim.Value.X != 0 && Math.Sign(Input.Aim.Value.X) != Math.Sign(Input.Aim.previousValue.X))
             {
                 choice = Mod(choice + Math.Sign(Input.Aim.Value.X), choiceCount);
             }
