@@ -60,6 +60,7 @@ public class Level : Scene {
 
 public class Player : Entity {
     public const int StNormal = 0;
+    public const int StFrozen = 11;
     public StateMachine StateMachine = new();
 
     public Player(Vector2 position) : base(position) { }

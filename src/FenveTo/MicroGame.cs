@@ -369,7 +369,7 @@ public class MicroGame : Entity
         player = scene.Tracker.GetEntity<Player>();
         if (player != null)
         {
-            player.StateMachine.State = 11;
+            player.StateMachine.State = Player.StFrozen;
         }
         Scene.Add(jak = new Jak(this));
     }
