@@ -308,7 +308,7 @@ public class MicroGame : Entity
                 verts[3 * i + 2].Color = verts[3 * i].Color;
             }
         }
-        var m = new List<string>(20)
+        var choiceIDs = new List<string>(20)
         {
             "apples",
             "brushingteeth",
@@ -331,13 +331,13 @@ public class MicroGame : Entity
             "weed",
             "halflife",
         };
-        Calc.Shuffle(m);
+        Calc.Shuffle(choiceIDs);
 
         choices = [];
         choicePercents = [];
         for (int i = 0; i < 3; i++)
         {
-            choices.Add(new Image(GFX.Game["objects/RoadTrip/soy/" + m[i]]) { Scale = Vector2.One * 0.5f }.CenterOrigin());
+            choices.Add(new Image(GFX.Game["objects/RoadTrip/soy/" + choiceIDs[i]]) { Scale = Vector2.One * 0.5f }.CenterOrigin());
             choicePercents.Add(0f);
         }
         foreach (var image in choices)
@@ -347,7 +347,7 @@ public class MicroGame : Entity
         }
         cursorTarget = new Vector2(Engine.Width * 2, Engine.Height * 2);
         correctChoice = Calc.Random.Range(0, 3);
-        correctID = m[correctChoice];
+        correctID = choiceIDs[correctChoice];
         Calc.PopRandom();
         barrier = new SeekerBarrier(data.Position + offset - Vector2.One * 16, 32, 32);
     }
