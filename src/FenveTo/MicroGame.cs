@@ -74,8 +74,7 @@ public class MicroGame : Entity
 
         public void MakeBanner(MTexture texture)
         {
-            int num = texture.Height;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < texture.Height; i++)
             {
                 Segments.Add(texture.GetSubtexture(0, i, texture.Width, SegmentSize));
             }
