@@ -387,11 +387,11 @@ public class VirtualButton {
 }
 
 public class VirtualJoystick {
-    public Vector2 Value, previousValue;
+    public Vector2 Value, PreviousValue;
 
-    // The host's input for this frame; the last one becomes previousValue.
+    // The host's input for this frame; the last one becomes PreviousValue.
     public void Update(Vector2 value) {
-        previousValue = Value;
+        PreviousValue = Value;
         Value = value;
     }
 }

@@ -410,7 +410,7 @@ public class MicroGame : Entity
         cursorTarget = Calc.Approach(cursorTarget, target, Calc.Max(8, Vector2.Distance(cursorTarget, target)) * Engine.DeltaTime * 8);
         if (canChangeChoice)
         {
-            if (Input.Aim.Value.X != 0 && Math.Sign(Input.Aim.Value.X) != Math.Sign(Input.Aim.previousValue.X))
+            if (Input.Aim.Value.X != 0 && Math.Sign(Input.Aim.Value.X) != Math.Sign(Input.Aim.PreviousValue.X))
             {
                 choice = Mod(choice + Math.Sign(Input.Aim.Value.X), choiceCount);
             }
