@@ -60,7 +60,7 @@ public class VelvovanRoomController : Entity
 				if (refill.Collidable)
 					conditionsMet[3] = false;
 			}
-			else if (e is FallingBlock fallingBlock) {
+			else if (e is FallingBlock) {
 				if ((int)pos.Y != 12)
 					conditionsMet[4] = false;
 			}
